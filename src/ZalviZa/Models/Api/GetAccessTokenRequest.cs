@@ -1,0 +1,7 @@
+namespace ZalviZa.Models.Api
+{
+    public class GetAccessTokenRequest
+    {
+        public string RefreshToken { get; set; }
+    }
+}
