@@ -48,18 +48,6 @@ namespace ApplicationCredentialsBrokerInterface {
         public ApplicationCredentialsBrokerClient() {
         }
         
-        public ApplicationCredentialsBrokerClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public ApplicationCredentialsBrokerClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public ApplicationCredentialsBrokerClient(string endpointConfigurationName, global::System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
         public ApplicationCredentialsBrokerClient(global::System.ServiceModel.Channels.Binding binding, global::System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {
         }

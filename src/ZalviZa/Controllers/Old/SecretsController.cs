@@ -1,4 +1,5 @@
 using ApplicationCredentialsBrokerInterface;
+using ApplicationCredentialsBrokerInterface.Models;
 using ZalviZa.Attributes;
 using ZalviZa.Models.Api;
 using ZalviZa.Properties;
