@@ -1,3 +1,4 @@
+using System.Net.Http.Json;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
@@ -33,6 +34,13 @@ public sealed class Gateway : IAsyncDisposable
 
         var address = host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
         return new Gateway(host, new HttpClient { BaseAddress = new Uri(address) });
+    }
+
+    public async Task<string> GetAccessTokenAsync(string refreshToken)
+    {
+        var response = await Client.PostAsJsonAsync("/get_access_token", new { RefreshToken = refreshToken });
+        response.EnsureSuccessStatusCode();
+        return await response.Content.ReadAsStringAsync();
     }
 
     public async ValueTask DisposeAsync()
