@@ -34,6 +34,7 @@ namespace ZalviZa
             builder.RegisterType<ApiExceptionAttribute>().AsSelf().InstancePerLifetimeScope();
             builder.RegisterType<CancellationAsyncActionFilter>().AsSelf().InstancePerLifetimeScope();
             builder.RegisterType<Service.Environment>().As<IEnvironment>();
+            builder.RegisterType<AuthService>().As<IAuthService>();
         }
 
         // This method gets called by the runtime. Use this method to configure the HTTP request pipeline.

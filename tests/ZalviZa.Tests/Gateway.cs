@@ -43,6 +43,17 @@ public sealed class Gateway : IAsyncDisposable
         return await response.Content.ReadAsStringAsync();
     }
 
+    public Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, object body, string authorization)
+    {
+        var request = new HttpRequestMessage(method, path) { Content = JsonContent.Create(body) };
+        if (authorization != null)
+        {
+            request.Headers.TryAddWithoutValidation("Authorization", authorization);
+        }
+
+        return Client.SendAsync(request);
+    }
+
     public async ValueTask DisposeAsync()
     {
         Client.Dispose();

@@ -22,7 +22,7 @@ namespace ZalviZa.Controllers
         }
 
         [HttpPost("verify")]
-        public async Task<ActionResult<string>> VerifyPasswordAsync([FromBody] VerifyPasswordRequestDto verifyPasswordRequest)
+        public async Task<ActionResult<string>> VerifyPasswordAsync([FromBody] VerifyPasswordRequestDto verifyPasswordRequest, CancellationToken cancellationToken)
         {
            await _acbProvider.VerifyPasswordAsync(verifyPasswordRequest);
 

@@ -22,7 +22,7 @@ namespace ZalviZa.Controllers
 
         [HttpPut("admin/password")]
         public async Task<ActionResult<string>> ChangeAdminPasswordAsync(
-            [FromBody] ChangeAdminPasswordRequestDto changeAdminPasswordRequest)
+            [FromBody] ChangeAdminPasswordRequestDto changeAdminPasswordRequest, CancellationToken cancellationToken)
         {
             await _acbProvider.ChangeAdminPasswordAsync(changeAdminPasswordRequest);
 
