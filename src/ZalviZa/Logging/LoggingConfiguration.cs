@@ -46,7 +46,8 @@ public partial class CallerEnricher : ILogEventEnricher
             }
 
             var method = stack.GetMethod();
-            if (method?.DeclaringType?.Assembly != typeof(Log).Assembly)
+            // the frames of Serilog, of Microsoft.Extensions.Logging and of its Serilog provider lead to the caller
+            if (method?.DeclaringType?.Assembly != typeof(Log).Assembly && !IsLoggingNamespace(method?.DeclaringType?.Namespace))
             {
                 var abbreviateNamespace = string.Join(
                     '.',
@@ -74,6 +75,9 @@ public partial class CallerEnricher : ILogEventEnricher
             skip++;
         }
     }
+
+    private static bool IsLoggingNamespace(string typeNamespace) =>
+        typeNamespace != null && (typeNamespace.StartsWith("Serilog") || typeNamespace.StartsWith("Microsoft.Extensions.Logging"));
 }
 
 [ExcludeFromCodeCoverage]
