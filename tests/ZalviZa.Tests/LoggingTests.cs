@@ -10,7 +10,7 @@ public class LoggingTests : ILogEventSink
 {
     private readonly List<LogEvent> _events = [];
 
-    public void Emit(LogEvent logEvent) => _events.Add(logEvent);
+    void ILogEventSink.Emit(LogEvent logEvent) => _events.Add(logEvent);
 
     [Fact]
     public async Task EventsCarryTheAbbreviatedCallerAndTheThreadId()
