@@ -223,6 +223,13 @@ public sealed class BrokerServer(Broker broker, TextWriter log) : IDisposable
         using var key = RSA.Create(2048);
         var request = new CertificateRequest("CN=ServerEndpoint", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+
+        // The gateway validates the broker's certificate (peer or chain trust), so the new one
+        // replaces earlier ones in this user's trusted people store, as an operator would do.
+        using var trustedPeople = new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser);
+        trustedPeople.Open(OpenFlags.ReadWrite);
+        trustedPeople.RemoveRange(trustedPeople.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, "CN=ServerEndpoint", false));
+        trustedPeople.Add(X509CertificateLoader.LoadCertificate(certificate.RawData));
         return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
     }
 

@@ -95,7 +95,7 @@ namespace ZalviZa.Service
                 }
             }
             var credentials = endpoint.EndpointBehaviors.OfType<ClientCredentials>().Single();
-            credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.None;
+            credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.PeerOrChainTrust;
         }
     }
 }
