@@ -12,10 +12,10 @@ public class AuthenticationTests
         await using var gateway = await Gateway.StartAsync(BrokerStandIn.Host);
         var readerToken = await gateway.GetAccessTokenAsync("refresh-reader");
 
-        await AssertRefused(gateway, null, HttpStatusCode.Forbidden, "Authorization header not found.");
-        await AssertRefused(gateway, " ", HttpStatusCode.Forbidden, "Access token is empty");
+        await AssertRefused(gateway, null, HttpStatusCode.Unauthorized, "Authorization header not found.");
+        await AssertRefused(gateway, " ", HttpStatusCode.Unauthorized, "Access token is empty");
         await AssertRefused(gateway, "unknown", HttpStatusCode.Unauthorized, "The access token is not valid.");
-        await AssertRefused(gateway, readerToken, HttpStatusCode.Forbidden, "Access Token wasn't authorized");
+        await AssertRefused(gateway, readerToken, HttpStatusCode.Unauthorized, "Access Token wasn't authorized");
 
         await using var brokerDown = await Gateway.StartAsync(Gateway.BrokerDown);
         await AssertRefused(brokerDown, "any", HttpStatusCode.ServiceUnavailable, Resources.BrirezoServerIsNotAvailable);

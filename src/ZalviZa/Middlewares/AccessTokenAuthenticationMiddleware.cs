@@ -41,7 +41,7 @@ public class AccessTokenAuthenticationMiddleware(RequestDelegate next,
                 const string message = "Authorization header not found.";
                 logger.LogWarning("{HeaderName} header not found.",
                     ServiceHeaderNames.AuthorizationHeaderName);
-                await SetUnauthorizedResponse(context, message);
+                await SetUnauthorizedResponse(context, message, GenericFaultStatus.Unauthorized);
                 return;
             }
 
@@ -50,7 +50,7 @@ public class AccessTokenAuthenticationMiddleware(RequestDelegate next,
                 const string message = "Access token is empty";
                 logger.LogWarning("{HeaderName} header found, but Access Token was null or empty",
                     ServiceHeaderNames.AuthorizationHeaderName);
-                await SetUnauthorizedResponse(context, message);
+                await SetUnauthorizedResponse(context, message, GenericFaultStatus.Unauthorized);
                 return;
             }
 
@@ -72,7 +72,7 @@ public class AccessTokenAuthenticationMiddleware(RequestDelegate next,
             {
                 const string message = "Access Token wasn't authorized";
                 logger.LogWarning("{FailureMessage}", message);
-                await SetUnauthorizedResponse(context, message);
+                await SetUnauthorizedResponse(context, message, GenericFaultStatus.Unauthorized);
                 return;
             }
 
@@ -120,7 +120,7 @@ public class AccessTokenAuthenticationMiddleware(RequestDelegate next,
         {
             const string message = "Service is unavailable";
             logger.LogError(ex, "Error occurred while authenticating access token: {Message}", ex.Message);
-            await SetUnauthorizedResponse(context, message);
+            await SetUnauthorizedResponse(context, message, StatusCodes.Status503ServiceUnavailable);
             return;
         }
 
