@@ -37,7 +37,7 @@ public class SecretsController : ControllerBase
             return StatusCode(400, Resources.SecretIdParameterRequired);
         }
 
-        var clientAddr = Request?.HttpContext.Connection.RemoteIpAddress.ToString();
+        var clientAddr = Request?.HttpContext.Connection.RemoteIpAddress?.ToString();
 
         var (result, response) = await _acbClient.GetSecretDetailsAsync(
             request.AccessToken, request.SecretId.GetValueOrDefault(), clientAddr);
