@@ -1,5 +1,6 @@
 using ApplicationCredentialsBrokerInterface;
 using ApplicationCredentialsBrokerInterface.Models;
+using ZalviZa.Constants;
 using ZalviZa.Properties;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.RateLimiting;
@@ -10,7 +11,7 @@ namespace ZalviZa.Controllers
     [ApiController]
     [Route("api/[controller]")]
     [Attributes.RequiresAuthentication]
-    [EnableRateLimiting("RateLimiterNormalPolicy")]
+    [EnableRateLimiting(RateLimiterConstants.RateLimiterNormalPolicyName)]
     [Attributes.Cancellation]
     public class AuthController : ControllerBase
     {

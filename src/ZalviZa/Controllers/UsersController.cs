@@ -1,5 +1,6 @@
 using ApplicationCredentialsBrokerInterface;
 using ApplicationCredentialsBrokerInterface.Models;
+using ZalviZa.Constants;
 using ZalviZa.Properties;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.RateLimiting;
@@ -9,7 +10,7 @@ namespace ZalviZa.Controllers
     [ApiController]
     [Route("api/[controller]")]
     [Attributes.RequiresAuthentication]
-    [EnableRateLimiting("RateLimiterHighloadPolicy")]
+    [EnableRateLimiting(RateLimiterConstants.RateLimiterHighloadPolicyName)]
     [Attributes.Cancellation]
     public class UsersController : ControllerBase
     {

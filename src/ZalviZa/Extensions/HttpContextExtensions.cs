@@ -1,3 +1,5 @@
+using ZalviZa.Constants;
+
 namespace ZalviZa.Extensions;
 
 public static class HttpContextExtensions
@@ -11,5 +13,5 @@ public static class HttpContextExtensions
     }
     
     public static string? GetAccessToken(this HttpContext context) =>
-        context.User.Claims.FirstOrDefault(c => c.Type == "AccessToken")?.Value;
+        context.User.Claims.FirstOrDefault(c => c.Type == ClaimTypes.AccessToken)?.Value;
 }

@@ -1,3 +1,4 @@
+using ZalviZa.Constants;
 using ZalviZa.Middlewares;
 using ZalviZa.Models;
 using Microsoft.AspNetCore.RateLimiting;
@@ -15,7 +16,7 @@ public static class ServiceCollectionExtensions
     {
         var rateLimiterOptions = new RequestRateLimiterOptions();
 
-        configuration.GetSection("RateLimiter").Bind(rateLimiterOptions);
+        configuration.GetSection(RequestRateLimiterOptions.SectionName).Bind(rateLimiterOptions);
         
         services.AddRateLimiter(options =>
         {
@@ -36,7 +37,7 @@ public static class ServiceCollectionExtensions
             };
             
             options.AddPolicy(
-                policyName: "RateLimiterAccessTokenPolicy",
+                policyName: RateLimiterConstants.RateLimiterAccessTokenPolicyName,
                 httpContext => 
                     RateLimitPartition.GetFixedWindowLimiter(httpContext.GetClientIp(),
                         _ => new FixedWindowRateLimiterOptions()
@@ -46,7 +47,7 @@ public static class ServiceCollectionExtensions
                         }));
 
             options.AddPolicy(
-                policyName: "RateLimiterSecretDetailsPolicy",
+                policyName: RateLimiterConstants.RateLimiterSecretDetailsPolicyName,
                 httpContext => 
                     RateLimitPartition.GetFixedWindowLimiter(httpContext.GetAccessToken() ?? httpContext.GetClientIp(),
                         _ => new FixedWindowRateLimiterOptions()
@@ -56,7 +57,7 @@ public static class ServiceCollectionExtensions
                         }));
 
             options.AddPolicy(
-                policyName: "RateLimiterNormalPolicy",
+                policyName: RateLimiterConstants.RateLimiterNormalPolicyName,
                 httpContext => 
                     RateLimitPartition.GetFixedWindowLimiter(httpContext.GetAccessToken() ?? httpContext.GetClientIp(),
                         _ => new FixedWindowRateLimiterOptions()
@@ -66,7 +67,7 @@ public static class ServiceCollectionExtensions
                         }));
 
             options.AddPolicy(
-                policyName: "RateLimiterHighloadPolicy",
+                policyName: RateLimiterConstants.RateLimiterHighloadPolicyName,
                 httpContext => 
                     RateLimitPartition.GetFixedWindowLimiter(httpContext.GetAccessToken() ?? httpContext.GetClientIp(),
                         _ => new FixedWindowRateLimiterOptions()

@@ -80,11 +80,11 @@ public class AccessTokenAuthenticationMiddleware(RequestDelegate next,
 
             var claims = new List<Claim>
             {
-                new("AccessToken", accessToken),
+                new(Constants.ClaimTypes.AccessToken, accessToken),
                 new(ClaimTypes.Sid, result)
             };
 
-            if(!string.IsNullOrEmpty(ip)) claims.Add(new Claim("Ip", ip));
+            if(!string.IsNullOrEmpty(ip)) claims.Add(new Claim(Constants.ClaimTypes.Ip, ip));
 
             var claimsPrincipal = new ClaimsPrincipal(new ClaimsIdentity(claims, "AccessToken"));
             context.User = claimsPrincipal;

@@ -1,3 +1,4 @@
+using ZalviZa.Constants;
 using ZalviZa.Extensions;
 using ZalviZa.Interfaces;
 using ZalviZa.Models;
@@ -95,16 +96,16 @@ public class RateLimitTrackingMiddleware(
     {
         switch (policyName)
         {
-            case "RateLimiterAccessTokenPolicy":
+            case RateLimiterConstants.RateLimiterAccessTokenPolicyName:
                 var accessToken = _requestRateLimiterOptions.AccessToken;
                 return MapFixedWindowRateLimiterOptions(accessToken);
-            case "RateLimiterSecretDetailsPolicy":
+            case RateLimiterConstants.RateLimiterSecretDetailsPolicyName:
                 var accessTokenSecretDetails = _requestRateLimiterOptions.SecretDetails;
                 return MapFixedWindowRateLimiterOptions(accessTokenSecretDetails);
-            case "RateLimiterNormalPolicy":
+            case RateLimiterConstants.RateLimiterNormalPolicyName:
                 var accessTokenNormal = _requestRateLimiterOptions.Normal;
                 return MapFixedWindowRateLimiterOptions(accessTokenNormal);
-            case "RateLimiterHighloadPolicy":
+            case RateLimiterConstants.RateLimiterHighloadPolicyName:
                 var accessTokenHighload = _requestRateLimiterOptions.Highload;
                 return MapFixedWindowRateLimiterOptions(accessTokenHighload);
 

@@ -1,5 +1,6 @@
 using ApplicationCredentialsBrokerInterface;
 using ApplicationCredentialsBrokerInterface.Models;
+using ZalviZa.Constants;
 using ZalviZa.Extensions;
 using ZalviZa.Models.Api;
 using ZalviZa.Properties;
@@ -9,7 +10,7 @@ using Microsoft.AspNetCore.RateLimiting;
 namespace ZalviZa.Controllers.Old;
 
 [ApiController]
-[EnableRateLimiting("RateLimiterAccessTokenPolicy")]
+[EnableRateLimiting(RateLimiterConstants.RateLimiterAccessTokenPolicyName)]
 [Route("/")]
 public class AuthController : ControllerBase
 {

@@ -1,6 +1,7 @@
 using ApplicationCredentialsBrokerInterface;
 using ApplicationCredentialsBrokerInterface.Models;
 using ZalviZa.Attributes;
+using ZalviZa.Constants;
 using ZalviZa.Models.Api;
 using ZalviZa.Properties;
 using Microsoft.AspNetCore.Mvc;
@@ -9,7 +10,7 @@ using Microsoft.AspNetCore.RateLimiting;
 namespace ZalviZa.Controllers.Old;
 
 [ApiController]
-[EnableRateLimiting("RateLimiterSecretDetailsPolicy")]
+[EnableRateLimiting(RateLimiterConstants.RateLimiterSecretDetailsPolicyName)]
 [ServiceFilter(typeof(ApiExceptionAttribute))]
 [Route("/")]
 public class SecretsController : ControllerBase
@@ -29,12 +30,12 @@ public class SecretsController : ControllerBase
     {
         if (request.AccessToken == null)
         {
-            return StatusCode(400, Resources.AccessTokenParameterRequired);
+            return StatusCode(StatusCodes.Status400BadRequest, Resources.AccessTokenParameterRequired);
         }
 
         if (!request.SecretId.HasValue || request.SecretId.Value <= 0)
         {
-            return StatusCode(400, Resources.SecretIdParameterRequired);
+            return StatusCode(StatusCodes.Status400BadRequest, Resources.SecretIdParameterRequired);
         }
 
         var clientAddr = Request?.HttpContext.Connection.RemoteIpAddress?.ToString();
@@ -50,17 +51,17 @@ public class SecretsController : ControllerBase
             {
                 Content = response,
                 ContentType = "application/json",
-                StatusCode = 200
+                StatusCode = StatusCodes.Status200OK
             },
             GetSecretDetailsResult.AccessTokenNotFound
                 or GetSecretDetailsResult.SecretNotFound
-                or GetSecretDetailsResult.SecretAccessDenied => StatusCode(403,
+                or GetSecretDetailsResult.SecretAccessDenied => StatusCode(StatusCodes.Status403Forbidden,
                 Resources.GetSecretDetailsResult_AccessDenied),
-            GetSecretDetailsResult.AccessTokenExpired => StatusCode(403,
+            GetSecretDetailsResult.AccessTokenExpired => StatusCode(StatusCodes.Status403Forbidden,
                 Resources.GetSecretDetailsResult_AccessTokenExpired),
-            GetSecretDetailsResult.IPNotMatch => StatusCode(403,
+            GetSecretDetailsResult.IPNotMatch => StatusCode(StatusCodes.Status403Forbidden,
                 Resources.GetSecretDetailsResult_IPNotMatch),
-            _ => StatusCode(403),
+            _ => StatusCode(StatusCodes.Status403Forbidden),
         };
     }
 }
