@@ -46,11 +46,9 @@ public class ApiExceptionAttribute: ExceptionFilterAttribute
 
     private static void SetErrorResult(ExceptionContext context, string message, int statusCode)
     {
-        var res = new ObjectResult(new ErrorResponse { Status = statusCode, Message = message })
+        context.Result = new ObjectResult(new ErrorResponse { Status = statusCode, Message = message })
         {
             StatusCode = statusCode
         };
-
-        context.Result = res;
     }
 }

@@ -6,10 +6,8 @@ public static class HttpContextExtensions
 {
     public static string GetClientIp(this HttpContext context)
     {
-        var result = context.Connection.RemoteIpAddress?.ToString()  ??
-                     context.Request.Headers["X-Forwarded-For"].FirstOrDefault() ?? "unknown";
-
-        return result;
+        return context.Connection.RemoteIpAddress?.ToString()  ??
+               context.Request.Headers["X-Forwarded-For"].FirstOrDefault() ?? "unknown";
     }
     
     public static string? GetAccessToken(this HttpContext context) =>

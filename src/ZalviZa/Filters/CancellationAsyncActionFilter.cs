@@ -89,15 +89,13 @@ public class CancellationAsyncActionFilter : IAsyncActionFilter
 
         try
         {
-            var registration = tokenInfo.CancellationToken.Register(async () =>
+            return tokenInfo.CancellationToken.Register(async () =>
             {
                 if (Interlocked.CompareExchange(ref tokenInfo.CleanupCalled, 1, 0) == 0)
                 {
                     await ExecuteCancellationAsync(tokenInfo.Key, requestPath);
                 }
             });
-
-            return registration;
         }
         catch (Exception ex)
         {

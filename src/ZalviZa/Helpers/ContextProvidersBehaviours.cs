@@ -67,10 +67,8 @@ internal class ContextBehavior(IHttpContextAccessor httpContextAccessor, ILogger
     {
         try
         {
-            var ip = httpContextAccessor.HttpContext?.User.Claims
+            return httpContextAccessor.HttpContext?.User.Claims
                 .FirstOrDefault(x => x.Type == ClaimTypes.Sid)?.Value;
-
-            return ip;
         }
         catch (ObjectDisposedException ex)
         {

@@ -86,8 +86,7 @@ public class AccessTokenAuthenticationMiddleware(RequestDelegate next,
 
             if(!string.IsNullOrEmpty(ip)) claims.Add(new Claim(Constants.ClaimTypes.Ip, ip));
 
-            var claimsPrincipal = new ClaimsPrincipal(new ClaimsIdentity(claims, "AccessToken"));
-            context.User = claimsPrincipal;
+            context.User = new ClaimsPrincipal(new ClaimsIdentity(claims, "AccessToken"));
         }
         catch (EndpointNotFoundException ex)
         {

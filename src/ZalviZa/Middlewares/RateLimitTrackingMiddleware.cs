@@ -97,17 +97,13 @@ public class RateLimitTrackingMiddleware(
         switch (policyName)
         {
             case RateLimiterConstants.RateLimiterAccessTokenPolicyName:
-                var accessToken = _requestRateLimiterOptions.AccessToken;
-                return MapFixedWindowRateLimiterOptions(accessToken);
+                return MapFixedWindowRateLimiterOptions(_requestRateLimiterOptions.AccessToken);
             case RateLimiterConstants.RateLimiterSecretDetailsPolicyName:
-                var accessTokenSecretDetails = _requestRateLimiterOptions.SecretDetails;
-                return MapFixedWindowRateLimiterOptions(accessTokenSecretDetails);
+                return MapFixedWindowRateLimiterOptions(_requestRateLimiterOptions.SecretDetails);
             case RateLimiterConstants.RateLimiterNormalPolicyName:
-                var accessTokenNormal = _requestRateLimiterOptions.Normal;
-                return MapFixedWindowRateLimiterOptions(accessTokenNormal);
+                return MapFixedWindowRateLimiterOptions(_requestRateLimiterOptions.Normal);
             case RateLimiterConstants.RateLimiterHighloadPolicyName:
-                var accessTokenHighload = _requestRateLimiterOptions.Highload;
-                return MapFixedWindowRateLimiterOptions(accessTokenHighload);
+                return MapFixedWindowRateLimiterOptions(_requestRateLimiterOptions.Highload);
 
             default:
                 throw new ArgumentException($"Unknown rate limit policy: {policyName}");

@@ -19,8 +19,7 @@ namespace ZalviZa.Properties
             {
                 if (resourceMan == null)
                 {
-                    var manager = new global::System.Resources.ResourceManager("ZalviZa.Properties.Resources", typeof(Resources).Assembly);
-                    resourceMan = manager;
+                    resourceMan = new global::System.Resources.ResourceManager("ZalviZa.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return resourceMan;
             }

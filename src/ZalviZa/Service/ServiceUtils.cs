@@ -11,7 +11,7 @@ namespace ZalviZa.Service
     {
         public static NetTcpBinding CreateTcpBinding(TransferMode mode = TransferMode.Buffered, TcpClientCredentialType clientCredentialType = TcpClientCredentialType.None)
         {
-            var result = new NetTcpBinding
+            return new NetTcpBinding
             {
                 SendTimeout = new TimeSpan(0, 10, 0),
                 ReceiveTimeout = TimeSpan.MaxValue,
@@ -34,7 +34,6 @@ namespace ZalviZa.Service
                 },
                 TransferMode = mode
             };
-            return result;
         }
 
         public static Binding CreateDuplexTcpBinding()
@@ -71,12 +70,11 @@ namespace ZalviZa.Service
             var elements = tcp.CreateBindingElements();
             elements.Find<ReliableSessionBindingElement>().MaxPendingChannels = 255;
 
-            var customBinding = new CustomBinding(elements)
+            return new CustomBinding(elements)
             {
                 SendTimeout = tcp.SendTimeout,
                 ReceiveTimeout = tcp.ReceiveTimeout
             };
-            return customBinding;
         }
 
         public static EndpointAddress CreateEndpoint(string serviceUrl)
@@ -88,7 +86,7 @@ namespace ZalviZa.Service
         {
             foreach (OperationDescription op in endpoint.Contract.Operations)
             {
-                var dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                var dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 if (dataContractBehavior != null)
                 {
                     dataContractBehavior.MaxItemsInObjectGraph = Int32.MaxValue;
