@@ -27,10 +27,10 @@ public static class LoggerCallerEnrichmentConfiguration
 public partial class CallerEnricher : ILogEventEnricher
 {
     // <MethodName>d__11
-    private static readonly Regex AsyncMethodCallRegex = MyRegex();
+    private static readonly Regex AsyncMethodCallRegex = AsyncMethodNameRegex();
 
     [GeneratedRegex("<([^>]+)>")]
-    private static partial Regex MyRegex();
+    private static partial Regex AsyncMethodNameRegex();
 
     public void Enrich(LogEvent logEvent, ILogEventPropertyFactory propertyFactory)
     {
